@@ -60,6 +60,15 @@ public class DBManager : MonoBehaviour {
         if(PanelPeliculas.activeSelf==true)
             PanelPeliculas.SetActive(false);
 
+        // Borramos todos los hijos del panel de generos
+        int countofchildren=PanelGenero.transform.childCount;
+        // The child count is read once before the loop. Destroy only takes effect at the end
+        // of the frame, so the indexes stay valid throughout.
+        for(int i=0; i<countofchildren; ++i) {
+            Destroy(PanelGenero.transform.GetChild(i).gameObject);
+        }
+        // Fin borrado
+
         if(PanelGenero.activeSelf==false) {
             PanelGenero.SetActive(true);
             // Genres are refetched every time the panel opens, because closing it destroys all the
@@ -67,15 +76,6 @@ public class DBManager : MonoBehaviour {
             StartCoroutine("NumberOfMovieGenres");
         }
         else {
-            // Borramos todos los hijos del panel de generos
-            int countofchildren=PanelGenero.transform.childCount;
-            // The child count is read once before the loop. Destroy only takes effect at the end
-            // of the frame, so the indexes stay valid throughout.
-            for(int i=0; i<countofchildren; ++i) {
-                Destroy(PanelGenero.transform.GetChild(i).gameObject);
-            }
-            // Fin borrado
-
             PanelGenero.SetActive(false);
         }
     }
@@ -145,6 +145,7 @@ public class DBManager : MonoBehaviour {
         }
         // Pelicula aleatoria sin elegir género
         else {
+            genre=0;
             StartCoroutine("GetRandomMovieIE");
         }
     }
