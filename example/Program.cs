@@ -8,12 +8,11 @@ Application.LoadLevel("Splash");
 Host.RunUntilIdle();
 Console.WriteLine("Menu: tap g, r or a genre's number");
 for (string tap; (tap = Console.ReadLine()) != null;) {
-    var buttons = Host.Buttons();
     if (tap == "g") Host.db.OpenGenreMenu();
     else if (tap == "r") Host.db.GetRandomMovie(false);
-    else if (int.TryParse(tap, out var n)) buttons.ElementAtOrDefault(n - 1)?.GetComponent<GenreButton>().SelectThisGenre();
+    else if (int.TryParse(tap, out var n)) Host.Buttons().ElementAtOrDefault(n - 1)?.GetComponent<GenreButton>().SelectThisGenre();
     Host.RunUntilIdle();
-    buttons = Host.genres.activeSelf ? Host.Buttons() : [];
+    var buttons = Host.genres.activeSelf ? Host.Buttons() : [];
     for (int i = 0; i < buttons.Length; i++) Console.WriteLine($"[{i + 1}] {Host.Label(buttons[i])}");
     if (Host.movies.activeSelf) Console.WriteLine("Movie: " + Host.Label(Host.movies));
 }
