@@ -43,7 +43,7 @@ public static class Host {
         return obj;
     }
 
-    static void Set(object behaviour, string field, object value) =>
+    public static void Set(object behaviour, string field, object value) =>
         behaviour.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(behaviour, value);
 
     public static GameObject[] Buttons() => Enumerable.Range(0, genres.transform.childCount).Select(i => genres.transform.GetChild(i).gameObject).ToArray();

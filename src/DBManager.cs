@@ -106,6 +106,8 @@ public class DBManager : MonoBehaviour {
             // Organizar todos los generos segun su ID en una lista
             if(data.error!=null) {
                 print("Something is not working.. "+data.error);
+                // The failed genre keeps its place, so each name keeps its ID; it gets no button.
+                Genres.Add(null);
             }
             else {
                 Genres.Add(data.text);
@@ -114,14 +116,14 @@ public class DBManager : MonoBehaviour {
         }
         // Aqui genero todos los botones para cada nombre de los generos
         if(Genres.Count>0) {
-            // Each button reads Genres[i] for every i below numberOfMovieGenres. If any request
-            // failed, the list is shorter than the count and the indexing throws.
             GenerateButtons();
         }
         // Fin generar botones
     }
     void GenerateButtons() {        
         for(int i=0; i<numberOfMovieGenres; i++) {
+            if(Genres[i]==null)
+                continue;
             GameObject newButton=(GameObject)Instantiate(PrefabGenero,PrefabGenero.transform.position,PrefabGenero.transform.rotation);
             newButton.transform.SetParent(PanelGenero.transform);
             newButton.GetComponentInChildren<Text>().text=Genres[i];

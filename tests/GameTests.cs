@@ -96,5 +96,8 @@ public class GameTests {
         Assert.False(Host.movies.activeSelf);
         Assert.Empty(Shown());
         Assert.Equal(2, Lines("Something is not working.."));
+        Host.Set(Host.db, "numberOfMovieGenres", Data.Length + 1);
+        Tap(() => Host.db.StartCoroutine("GetMovieGenres"));
+        Assert.Equal(Data.Select(genre => genre[0]), Shown());
     }
 }
