@@ -80,7 +80,7 @@ public class DBManager : MonoBehaviour {
         }
     }
     IEnumerator NumberOfMovieGenres() {
-        WWW data = new WWW(("http://movies.example/queveohoy/numerodegeneros.php"));
+        WWW data = new WWW("http://movies.example/queveohoy/numerodegeneros.php");
         yield return data;
 
         if(data.error!=null) {
@@ -95,12 +95,11 @@ public class DBManager : MonoBehaviour {
     }
     IEnumerator GetMovieGenres() {
         Genres.Clear();
-        WWW data = new WWW(("").ToString());
 
         // Genre IDs run from 1 to numberOfMovieGenres inclusive. For example, a count of 5
         // requests ids 1 to 5, one request after another.
         for(int i=1; i<numberOfMovieGenres+1; i++) {
-            data=new WWW(("http://movies.example/queveohoy/getGenres.php?id="+i));
+            WWW data = new WWW("http://movies.example/queveohoy/getGenres.php?id="+i);
             yield return data;
 
             // Organizar todos los generos segun su ID en una lista
@@ -155,7 +154,7 @@ public class DBManager : MonoBehaviour {
         // Si tenemos género elegido:
 
         if(genre!=0) {
-            WWW data = new WWW(("http://movies.example/queveohoy/getMovie.php?genreid="+genre));
+            WWW data = new WWW("http://movies.example/queveohoy/getMovie.php?genreid="+genre);
             yield return data;
 
             // Ocultamos el panel de generos
@@ -174,7 +173,7 @@ public class DBManager : MonoBehaviour {
 
         // Si no tenemos género elegido:
         else if(genre==0) {
-            WWW data = new WWW(("http://movies.example/queveohoy/getMovie.php"));
+            WWW data = new WWW("http://movies.example/queveohoy/getMovie.php");
             yield return data;
 
             // Ocultamos el panel de generos
